@@ -1,0 +1,89 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace fensarex.Backup.Tests
+{
+    /// <summary>
+    /// Starts one of Debian's Python servers on a free loopback port and stops it on Dispose.
+    /// </summary>
+    public sealed class LoopbackServer : IDisposable
+    {
+        private readonly Process process;
+
+        private LoopbackServer(string arguments, int port)
+        {
+            Port = port;
+            process = Process.Start(new ProcessStartInfo("/usr/bin/python3", arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            });
+            process.OutputDataReceived += (s, e) => { lock (Output) Output.AppendLine(e.Data); };
+            process.ErrorDataReceived += (s, e) => { };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+
+            for (int i = 0; i < 100; i++)
+            {
+                try
+                {
+                    using (new TcpClient("127.0.0.1", port))
+                    {
+                        return;
+                    }
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+
+            throw new InvalidOperationException("server did not start: " + arguments);
+        }
+
+        public int Port { get; private set; }
+
+        public System.Text.StringBuilder Output { get; } = new System.Text.StringBuilder();
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>FTP server (pyftpdlib) serving <paramref name="root"/> to user "backup", password "secret".</summary>
+        public static LoopbackServer Ftp(string root)
+        {
+            int port = FreePort();
+            Directory.CreateDirectory(root);
+            return new LoopbackServer(string.Format("-m pyftpdlib -i 127.0.0.1 -p {0} -w -d {1} -u backup -P secret", port, root), port);
+        }
+
+        /// <summary>SMTP server (aiosmtpd) that prints each message it receives.</summary>
+        public static LoopbackServer Smtp()
+        {
+            int port = FreePort();
+            return new LoopbackServer(string.Format("-u -m aiosmtpd -n -l 127.0.0.1:{0}", port), port);
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                process.Kill();
+                process.WaitForExit(5000);
+            }
+            catch (InvalidOperationException)
+            {
+            }
+        }
+    }
+}
