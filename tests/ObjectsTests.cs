@@ -20,10 +20,10 @@ namespace fensarex.Backup.Tests
   <backupConfiguration>
     <backupJobs>
       <add name=""Nightly"" startJobAt=""02:30"" attachLogFile=""true"" sendResultMailTo=""admin@example.com"">
-        <dbBackupJobs><add name=""Shop"" connectionString=""Data Source=db;Initial Catalog=Shop;User Id=sa;Password=pw;"" databaseName=""Shop"" targetDirectory=""{0}"" method=""Incremental"" statementTimeout=""30"" /></dbBackupJobs>
+        <dbBackupJobs><add name=""Shop"" connectionString=""Data Source={0};Initial Catalog=Shop;User Id=sa;Password=pw;"" databaseName=""Shop"" targetDirectory=""{0}"" method=""Incremental"" statementTimeout=""30"" /></dbBackupJobs>
         <runProcessJobs><add name=""Dump"" fileName=""/bin/true"" arguments=""-x"" waitSecondsToComplete=""1"" /></runProcessJobs>
         <zipJobs><add name=""Zip"" targetFolderAndFileName=""{0}/{{Date}}.zip""><files><add name=""File"" source=""{0}/a.txt"" delete=""true"" /></files><folders><addFolder name=""Folder"" source=""{0}"" /></folders></add></zipJobs>
-        <ftpJobs><add name=""Ftp"" ftpHost=""ftp://127.0.0.1:{1}"" rootFolder=""backups"" userName=""backup"" password=""secret""><addFiles><add name=""Up"" sourceFileName=""{0}/a.txt"" targetFileName=""a.txt"" deleteSourceAfterProcessing=""true"" /></addFiles><deleteFiles><add name=""Old"" olderThanXDays=""7"" searchPattern=""*.zip"" /></deleteFiles></add></ftpJobs>
+        <ftpJobs><add name=""Ftp"" ftpHost=""ftp://127.0.0.1:{1}"" rootFolder=""backups"" userName=""backup"" password=""secret""><addFiles><add name=""Up"" sourceFileName=""{0}/{{Date}}.zip"" targetFileName=""{{Date}}.zip"" deleteSourceAfterProcessing=""true"" /></addFiles><deleteFiles><add name=""Old"" olderThanXDays=""7"" searchPattern=""*.zip"" /></deleteFiles></add></ftpJobs>
       </add>
     </backupJobs>
   </backupConfiguration>
@@ -75,7 +75,7 @@ namespace fensarex.Backup.Tests
             Assert.Equal("03:45", again.StartJobAt);
             Assert.Equal(new[] { "Folder", "More" }, again.ZipJobsCollection["Zip"].AddFolderCollection.Cast<ZipAddFolderElement>().Select(f => f.Name));
             Assert.True(again.ZipJobsCollection["Zip"].AddFolderCollection["More"].Delete);
-            Assert.Equal("a.txt", again.FTPJobsCollection["Ftp"].AddFileCollection["Up"].TargetFileName);
+            Assert.Equal("{Date}.zip", again.FTPJobsCollection["Ftp"].AddFileCollection["Up"].TargetFileName);
             Assert.Equal(0, again.FTPJobsCollection["Ftp"].DeleteFileCollection["Old"].OlderThanXDays);
             Assert.Equal("/bin/tar", again.RunProcessJobsCollection.Cast<RunProcessElement>().Single().FileName);
             Assert.Equal("Shop", again.DBBackupJobsCollection["Shop"].DatabaseName);

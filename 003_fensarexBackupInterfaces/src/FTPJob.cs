@@ -63,7 +63,7 @@ namespace fensarex.Backup.Interfaces
                         // Exactly one mode must be set: a TargetFileName, or OlderThanXDays of
                         // zero or more. Negative days together with no name is rejected, and so is
                         // a name together with days of zero or more.
-                        if (fileToDelete.TargetFileName.IsNullOrEmpty() && fileToDelete.OlderThanXDays <= 0 ||
+                        if (fileToDelete.TargetFileName.IsNullOrEmpty() && fileToDelete.OlderThanXDays < 0 ||
                             !fileToDelete.TargetFileName.IsNullOrEmpty() && fileToDelete.OlderThanXDays >= 0)
                         {
                             throw new ConfigurationErrorsException("Specifiy either TargetFileName or OlderThanXDays");

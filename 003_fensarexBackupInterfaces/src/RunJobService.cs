@@ -1,5 +1,7 @@
 using System;
+using System.Configuration;
 using System.IO;
+using System.Net.Configuration;
 using System.Net.Mail;
 using System.Timers;
 using fensarex.Backup.Helper;
@@ -158,9 +160,8 @@ namespace fensarex.Backup.Interfaces
         {
           using (SmtpClient smtpClient = new SmtpClient())
           {
-            // The sender comes from a fresh MailMessage, whose From is filled from the mail
-            // settings in the application configuration.
-            MailMessage mMsg = new MailMessage(new MailMessage().From.Address, backupJob.SendResultMailTo.Trim());
+            // The sender comes from the mail settings in the application configuration.
+            MailMessage mMsg = new MailMessage(((SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp")).From, backupJob.SendResultMailTo.Trim());
             Logging.WriteVerbose("Sending job result mail from '{0}' to '{1}'", mMsg.From, mMsg.To);
 
             mMsg.Subject = string.Format("BackupJob '{0}' on host '{1}' {2}", backupJob.Name, Environment.MachineName, backupJob.Successfull ? "completed successfully" : "failed");
@@ -228,9 +229,9 @@ namespace fensarex.Backup.Interfaces
             {
               if (backupJob.AttachLogFile)
               {
-                // Strips the first character and the last two from the command line, then takes
-                // the directory, so the per-job log sits under the executable's folder.
-                dateTimeNow = Path.GetDirectoryName(Environment.CommandLine.Remove(Environment.CommandLine.Length - 2, 2).Remove(0, 1));
+                // The per-job log sits under the executable's folder; the command line does not
+                // name it under mono-service.
+                dateTimeNow = AppDomain.CurrentDomain.BaseDirectory;
                 // The file name holds job name, date and start time without colons, for example
                 // BackupJob_Nightly_20240101_0230.log for StartJobAt "02:30".
                 backupJob.LogFilePath = Path.Combine(dateTimeNow, Logging.LogPath, string.Format("BackupJob_{0}_{1}_{2}.log", backupJob.Name, DateTime.Now.ToString("yyyyMMdd"), backupJob.StartJobAt.Replace(":", string.Empty)));
