@@ -80,6 +80,12 @@ namespace fensarex.Backup.Tests
             Assert.Equal("/bin/tar", again.RunProcessJobsCollection.Cast<RunProcessElement>().Single().FileName);
             Assert.Equal("Shop", again.DBBackupJobsCollection["Shop"].DatabaseName);
             Assert.False(reread.BackupJobsCollection["Weekly"].Enabled);
+
+            // a save without changes keeps the jobs
+            config = Open(Path.Combine(folder, "test.config"));
+            Assert.Equal(2, ((BackupConfiguration)config.GetSection("backupConfiguration")).BackupJobsCollection.Count);
+            config.Save(ConfigurationSaveMode.Modified);
+            Assert.Equal(2, ((BackupConfiguration)Open(Path.Combine(folder, "test.config")).GetSection("backupConfiguration")).BackupJobsCollection.Count);
         }
 
         [Fact]

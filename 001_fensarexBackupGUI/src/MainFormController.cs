@@ -384,11 +384,12 @@ namespace fensarex.Backup.GUI {
 
             if (sender is ContextMenuStrip) {
                 // Only context-menu actions move the selection: each add action above appends its
-                // node last under the selected node, so LastNode is the item just created. The
-                // menu items are dropped afterwards because the menu is rebuilt on every node
-                // click.
-                MainForm.JobTreeView.SelectedNode = MainForm.JobTreeView.SelectedNode.LastNode;
-                MainForm.JobTreeView.SelectedNode.Expand();
+                // node last under the selected node, or at the root where none is selected, so the
+                // last node there is the item just created. The menu items are dropped afterwards
+                // because the menu is rebuilt on every node click.
+                TreeNodeCollection addedTo = MainForm.JobTreeView.SelectedNode != null ? MainForm.JobTreeView.SelectedNode.Nodes : MainForm.JobTreeView.Nodes;
+                MainForm.JobTreeView.SelectedNode = addedTo.Count > 0 ? addedTo[addedTo.Count - 1] : MainForm.JobTreeView.SelectedNode;
+                MainForm.JobTreeView.SelectedNode?.Expand();
                 contextMenuStrip.Items.Clear();
             }
         }
@@ -433,6 +434,8 @@ namespace fensarex.Backup.GUI {
                 // reports a load error, yet backupConfig may already be set, so the tree is still
                 // built.
                 smtpConfig = config.GetSectionGroup("system.net").SectionGroups.Get("mailSettings").Sections.Get("smtp") as SmtpSection;
+                // Mono writes the network settings back on a save only when one of them was set.
+                smtpConfig.Network.Host = smtpConfig.Network.Host;
             }
             catch (Exception e) {
                 MessageBoxHandler.ShowErrorMessageBox(Resources.ErrorLoadingConfiguration);
@@ -511,7 +514,7 @@ namespace fensarex.Backup.GUI {
                 smtpConfig.Network.Port = form.MailServerSettings.Network.Port;
                 smtpConfig.Network.UserName = form.MailServerSettings.Network.UserName;
                 smtpConfig.Network.Password = form.MailServerSettings.Network.Password;
-                smtpConfig.CurrentConfiguration.Save(ConfigurationSaveMode.Modified);
+                config.Save(ConfigurationSaveMode.Modified);
                 form.Close();
                 loadConfig();
             }
@@ -528,7 +531,7 @@ namespace fensarex.Backup.GUI {
                 // the error grid lists the problems instead.
                 backupConfig.Validate();
                 MainForm.ErrorGridVisible = false;
-                backupConfig.CurrentConfiguration.Save(ConfigurationSaveMode.Modified);
+                config.Save(ConfigurationSaveMode.Modified);
                 Logging.WriteInformation("configuration was saved successfully");
                 // Reloading builds the tree again from the saved file, so node texts and icons
                 // match what was stored.

@@ -19,6 +19,16 @@ namespace fensarex.Backup.Objects
         }
 
         /// <summary>
+        /// Reports a change always, so a save writes the collection whole: Mono drops a collection
+        /// that reports none, and with it the section that holds it.
+        /// </summary>
+        /// <returns>Always true</returns>
+        protected override bool IsModified()
+        {
+            return true;
+        }
+
+        /// <summary>
         /// Adds the specified element to the collection, a duplicate key is not reported as an error.
         /// </summary>
         /// <param name="element">The element.</param>

@@ -28,7 +28,7 @@ namespace fensarex.Backup.GUI.Helper
         /// Uses the same key for normal and selected images so the icon does not change when the
         /// node is selected.
         /// </summary>
-        public static TreeNode CreateTreeNode(string text, string imageKey, object tag)
+        public static TreeNode CreateTreeNode(this string text, string imageKey, object tag)
         {
             return new TreeNode(text) { ImageKey = imageKey, SelectedImageKey = imageKey, Tag = tag };
         }
