@@ -16,6 +16,11 @@ namespace fensarex.Backup.Tests
     {
         private static MainFormController start(string folder, string xml)
         {
+            foreach (string shared in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "fensarex.Backup.*.config"))
+            {
+                File.Copy(shared, Path.Combine(folder, Path.GetFileName(shared)), true);
+            }
+
             File.WriteAllText(Path.Combine(folder, "fensarex.Backup.GUI.exe.config"), xml);
             Environment.CurrentDirectory = folder;
             MainFormController controller = new MainFormController();
@@ -141,7 +146,7 @@ namespace fensarex.Backup.Tests
 
                 contextMenu(controller, tree.Nodes[0].Nodes[1].Nodes[0], ButtonAction.Remove);
                 Assert.Empty(withDialogs(() => form.ButtonClick(form, ButtonAction.Save)));
-                Assert.DoesNotContain("runProcessJobs", File.ReadAllText(Path.Combine(folder, "fensarex.Backup.GUI.exe.config")).Replace("<runProcessJobs />", ""));
+                Assert.DoesNotContain("runProcessJobs", File.ReadAllText(Path.Combine(folder, "fensarex.Backup.Jobs.config")).Replace("<runProcessJobs />", ""));
                 form.Close();
             }
         }
@@ -192,6 +197,16 @@ namespace fensarex.Backup.Tests
             Assert.Equal("localhost", smtp.Network.Host);
             Assert.Equal(2525, smtp.Network.Port);
             form.Close();
+        }
+
+        [Fact]
+        public void UnhandledErrorIsLoggedAndShown()
+        {
+            var handler = typeof(MainFormController).Assembly.GetType("fensarex.Backup.GUI.Program")
+                .GetMethod("handleExecption", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+
+            Assert.Single(withDialogs(() => handler.Invoke(null, new object[] { new InvalidOperationException("boom {0}") })));
+            Assert.Contains("[Critical] CRITICAL: boom {0}", HelperTests.Read(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log", "tests.log")));
         }
     }
 }

@@ -225,6 +225,10 @@ namespace fensarex.Backup.GUI
             this.messageColumn.HeaderText = "Message";
             this.messageColumn.Name = "messageColumn";
             // 
+            // errorItemsBindingSource
+            // 
+            this.errorItemsBindingSource.DataSource = typeof(fensarex.Backup.Objects.ValidationObjects.ValidationErrorItem);
+            // 
             // servicePanel
             // 
             this.servicePanel.Controls.Add(this.serviceStateLabel);

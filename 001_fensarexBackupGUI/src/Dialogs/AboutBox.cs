@@ -11,7 +11,7 @@ namespace fensarex.Backup.GUI.Dialogs
         {
             InitializeComponent();
             productLabel.Text = Application.ProductName;
-            versionLabel.Text = string.Format("Version {0}", Application.ProductVersion);
+            versionLabel.Text = string.Format("Version {0}", GetType().Assembly.GetName().Version);
         }
     }
 }
