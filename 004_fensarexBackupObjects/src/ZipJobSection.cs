@@ -55,12 +55,12 @@ namespace fensarex.Backup.Objects
     }
 
     /// <summary>
-    /// Element <see cref="ZipAddFileElement"/> of a file to add to a zip
+    /// Base <see cref="ZipAddElement"/> of a file or a folder to add to a zip
     /// </summary>
-    public class ZipAddFileElement : CustomConfigurationElement
+    public abstract class ZipAddElement : CustomConfigurationElement
     {
         /// <summary>
-        /// Gets or sets the file, tokens {ServerName}, {Date} and {Time} are replaced
+        /// Gets or sets the file or folder; in a file, tokens {ServerName}, {Date} and {Time} are replaced
         /// </summary>
         [ConfigurationProperty("source")]
         public string Source
@@ -70,7 +70,7 @@ namespace fensarex.Backup.Objects
         }
 
         /// <summary>
-        /// Gets or sets whether the file is deleted after the zip was written
+        /// Gets or sets whether the file, or the files of the folder, are deleted after the zip was written
         /// </summary>
         [ConfigurationProperty("delete")]
         public bool Delete
@@ -81,28 +81,16 @@ namespace fensarex.Backup.Objects
     }
 
     /// <summary>
+    /// Element <see cref="ZipAddFileElement"/> of a file to add to a zip
+    /// </summary>
+    public class ZipAddFileElement : ZipAddElement
+    {
+    }
+
+    /// <summary>
     /// Element <see cref="ZipAddFolderElement"/> of a folder to add to a zip
     /// </summary>
-    public class ZipAddFolderElement : CustomConfigurationElement
+    public class ZipAddFolderElement : ZipAddElement
     {
-        /// <summary>
-        /// Gets or sets the folder
-        /// </summary>
-        [ConfigurationProperty("source")]
-        public string Source
-        {
-            get { return (string)this["source"]; }
-            set { this["source"] = value; }
-        }
-
-        /// <summary>
-        /// Gets or sets whether the files of the folder are deleted after the zip was written
-        /// </summary>
-        [ConfigurationProperty("delete")]
-        public bool Delete
-        {
-            get { return (bool)this["delete"]; }
-            set { this["delete"] = value; }
-        }
     }
 }
