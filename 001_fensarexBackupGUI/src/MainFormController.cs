@@ -389,7 +389,10 @@ namespace fensarex.Backup.GUI {
                 // because the menu is rebuilt on every node click.
                 TreeNodeCollection addedTo = MainForm.JobTreeView.SelectedNode != null ? MainForm.JobTreeView.SelectedNode.Nodes : MainForm.JobTreeView.Nodes;
                 MainForm.JobTreeView.SelectedNode = addedTo.Count > 0 ? addedTo[addedTo.Count - 1] : MainForm.JobTreeView.SelectedNode;
-                MainForm.JobTreeView.SelectedNode?.Expand();
+                if (MainForm.JobTreeView.SelectedNode != null) {
+                    MainForm.JobTreeView.SelectedNode.Expand();
+                }
+
                 contextMenuStrip.Items.Clear();
             }
         }
