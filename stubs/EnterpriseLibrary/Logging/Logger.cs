@@ -71,14 +71,11 @@ namespace Microsoft.Practices.EnterpriseLibrary.Logging
         {
             Name = name;
             Listeners = new List<TraceListener>(listeners);
-            AutoFlush = autoFlush;
         }
 
         public string Name { get; private set; }
 
         internal List<TraceListener> Listeners { get; private set; }
-
-        internal bool AutoFlush { get; private set; }
     }
 
     /// <summary>
@@ -102,10 +99,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Logging
                 foreach (TraceListener listener in allEventsSource.Listeners)
                 {
                     listener.TraceData(null, allEventsSource.Name, TraceEventType.Information, 0, entry);
-                    if (allEventsSource.AutoFlush)
-                    {
-                        listener.Flush();
-                    }
                 }
             }
         }
@@ -127,7 +120,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Logging.Filters
 namespace Microsoft.Practices.EnterpriseLibrary.Logging.Formatters
 {
     /// <summary>
-    /// Fills the tokens {timestamp}, {category}, {message} and {newline} of a template.
+    /// Fills the tokens {timestamp}, {category} and {message} of a template.
     /// </summary>
     public class TextFormatter
     {
@@ -142,7 +135,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Logging.Formatters
         {
             return template.Replace("{timestamp}", entry.TimeStamp.ToString("yyyy-MM-dd HH:mm:ss"))
                 .Replace("{category}", string.Join(", ", entry.Categories))
-                .Replace("{newline}", Environment.NewLine)
                 .Replace("{message}", entry.Message);
         }
     }

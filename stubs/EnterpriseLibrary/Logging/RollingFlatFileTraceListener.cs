@@ -84,14 +84,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Logging.TraceListeners
             open().WriteLine(message);
         }
 
-        public override void Flush()
-        {
-            if (writer != null)
-            {
-                writer.Flush();
-            }
-        }
-
         protected override void Dispose(bool disposing)
         {
             close();
