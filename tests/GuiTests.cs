@@ -166,8 +166,14 @@ namespace fensarex.Backup.Tests
                 rows.Select(r => r.Element + "/" + r.Field + "/" + r.Message));
             Assert.Equal(before, File.ReadAllText(Path.Combine(folder, "fensarex.Backup.GUI.exe.config")));
 
+            DataGridView grid = (DataGridView)form.Controls.Find("errorGrid", true).Single();
+            grid.CurrentCell = grid.Rows[1].Cells[0];
             form.ButtonClick(rows[1], ButtonAction.RowSelected);
             Assert.Equal(@"Nightly\FTP jobs\Ftp", form.JobTreeView.SelectedNode.FullPath);
+
+            ((BackupJobElement)form.JobTreeView.Nodes[0].Tag).SendResultMailTo = "admin@example.com";
+            Assert.Empty(withDialogs(() => form.ButtonClick(form, ButtonAction.Save)));
+            Assert.Equal("Ftp", form.ErrorItemsBindingSource.Cast<ValidationErrorItem>().Single().Element);
             form.Close();
         }
 

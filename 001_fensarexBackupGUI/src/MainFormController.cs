@@ -551,6 +551,9 @@ namespace fensarex.Backup.GUI {
             catch (ValidationException ve) {
                 Logging.WriteWarning("configuration is invalid");
                 MainForm.ErrorGridVisible = true;
+                // Mono's grid moves to the old list position when the new list is set, which fails
+                // if the new list is shorter, so the position goes back to the first row before.
+                MainForm.ErrorItemsBindingSource.Position = 0;
                 MainForm.ErrorItemsBindingSource.DataSource = ve.GetErrorMessages();
                 return false;
             }
