@@ -42,12 +42,15 @@ namespace fensarex.Backup.Tests
         public void LogFilePathRoutesWritesAndEmptyRoutesBack()
         {
             string jobLog = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "job.log");
+            string nextJobLog = Path.Combine(Path.GetDirectoryName(jobLog), "next.log");
             try
             {
                 Logging.LogFilePath = jobLog;
                 Logging.WriteInformation("to the job {0}", 1);
                 Assert.Equal(jobLog, Logging.LogFilePath);
                 Assert.Equal(Path.GetDirectoryName(jobLog), Logging.LogPath);
+                Logging.LogFilePath = nextJobLog;
+                Logging.WriteInformation("to the next job");
             }
             finally
             {
@@ -57,6 +60,8 @@ namespace fensarex.Backup.Tests
             Logging.WriteInformation("back to the main log");
             Assert.Contains("[Information] to the job 1", Read(jobLog));
             Assert.DoesNotContain("back to the main log", Read(jobLog));
+            Assert.DoesNotContain("to the next job", Read(jobLog));
+            Assert.Contains("to the next job", Read(nextJobLog));
             Assert.Contains("INFORMATION: back to the main log", Read(configuredLog));
         }
 

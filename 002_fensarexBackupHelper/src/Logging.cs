@@ -20,7 +20,7 @@ namespace fensarex.Backup.Helper
 
                 if (string.IsNullOrWhiteSpace(logFileNameAndPath))
                 {
-                    TraceListenerDataCollection listeners = loggingSettings.TraceListeners;
+                    TraceListenerDataCollection listeners = loggingSettings != null ? loggingSettings.TraceListeners : null;
                     if ((listeners != null) && (listeners.Count > 0))
                     {
                         RollingFlatFileTraceListenerData listenerData = (listeners.Get(0)) as RollingFlatFileTraceListenerData;
@@ -38,9 +38,13 @@ namespace fensarex.Backup.Helper
                 return logPath;
             }
 
-            // Setting a non-blank path routes later writes to the custom logger; setting null or
-            // whitespace returns them to the configured Enterprise Library logger.
-            set { logFileNameAndPath = value; }
+            // Setting a non-blank path routes later writes to a custom logger for that path; setting
+            // null or whitespace returns them to the configured Enterprise Library logger.
+            set
+            {
+                CustomLogger.Dispose();
+                logFileNameAndPath = value;
+            }
         }
 
         /// <summary>
@@ -55,7 +59,7 @@ namespace fensarex.Backup.Helper
 
                 if (string.IsNullOrWhiteSpace(logFileNameAndPath))
                 {
-                    TraceListenerDataCollection listeners = loggingSettings.TraceListeners;
+                    TraceListenerDataCollection listeners = loggingSettings != null ? loggingSettings.TraceListeners : null;
                     if ((listeners != null) && (listeners.Count > 0))
                     {
                         RollingFlatFileTraceListenerData listenerData = (listeners.Get(0)) as RollingFlatFileTraceListenerData;
