@@ -95,9 +95,10 @@ namespace fensarex.Backup.Tests
             using (LoopbackServer ftp = LoopbackServer.Ftp(folder))
             {
                 BackupConfiguration section = (BackupConfiguration)Load(folder, ftp.Port).GetSection("backupConfiguration");
+                BackupJobElement job = section.BackupJobsCollection["Nightly"];
+                job.FTPJobsCollection["Ftp"].RootFolder = "/backups";
                 section.Validate();
 
-                BackupJobElement job = section.BackupJobsCollection["Nightly"];
                 job.SendResultMailTo = "admin@example.com, broken";
                 job.ZipJobsCollection["Zip"].TargetFolderAndFileName = Path.Combine(folder, "missing", "x.zip");
                 job.FTPJobsCollection["Ftp"].FTPHost = "ftp://127.0.0.1:" + LoopbackServer.FreePort();

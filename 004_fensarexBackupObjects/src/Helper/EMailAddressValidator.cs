@@ -69,9 +69,8 @@ namespace fensarex.Backup.Objects.Helper
                 return;
             }
 
-            // The message is filled with the key, not the rejected value, so it names the property
-            // rather than the address.
-            var message = string.Format(this.MessageTemplate, key);
+            // The message names the rejected value, not the property.
+            var message = string.Format(this.MessageTemplate, objectToValidate);
             this.LogValidationResult(validationResults, message, currentTarget, key);
         }
     }

@@ -65,7 +65,7 @@ namespace fensarex.Backup.Objects.Helper
                     if (!string.IsNullOrWhiteSpace(toValidate.FTPHost)
                         && !string.IsNullOrWhiteSpace(toValidate.RootFolder))
                     {
-                        var uri = new Uri(Path.Combine(toValidate.FTPHost, toValidate.RootFolder).Replace("\\","/"));
+                        var uri = new Uri(Path.Combine(toValidate.FTPHost, toValidate.RootFolder.TrimStart('/', '\\')).Replace("\\","/"));
 
                         // Only the ftp scheme is tried; other schemes are left invalid.
                         if (uri.Scheme == Uri.UriSchemeFtp)
