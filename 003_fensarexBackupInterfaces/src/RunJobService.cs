@@ -158,10 +158,11 @@ namespace fensarex.Backup.Interfaces
       {
         try
         {
+          // The sender comes from the mail settings in the application configuration. Disposing
+          // the message also closes its attachments' streams.
           using (SmtpClient smtpClient = new SmtpClient())
+          using (MailMessage mMsg = new MailMessage(((SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp")).From, backupJob.SendResultMailTo.Trim()))
           {
-            // The sender comes from the mail settings in the application configuration.
-            MailMessage mMsg = new MailMessage(((SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp")).From, backupJob.SendResultMailTo.Trim());
             Logging.WriteVerbose("Sending job result mail from '{0}' to '{1}'", mMsg.From, mMsg.To);
 
             mMsg.Subject = string.Format("BackupJob '{0}' on host '{1}' {2}", backupJob.Name, Environment.MachineName, backupJob.Successfull ? "completed successfully" : "failed");
@@ -206,18 +207,19 @@ namespace fensarex.Backup.Interfaces
       Logging.WriteInformation("Checking for jobs");
       string dateTimeNow;
       DateTime dtJobStartTime;
+      // Every job is compared with the time of this check, so jobs that share a start minute all
+      // run even when an earlier one ends after that minute.
+      DateTime checkTime = DateTime.Now;
 
       foreach (BackupJobElement backupJob in jobConfig)
       {
         if (backupJob.Enabled)
         {
           backupJob.Successfull = false;
-          dtJobStartTime = DateTime.Parse(backupJob.StartJobAt);
-
           // Only hour and minute are compared, so a job runs once per day, and only if a check
-          // happens inside its configured minute. A StartJobAt value that DateTime.Parse rejects
-          // throws here and ends the check, and the timer is not re-armed.
-          if (dtJobStartTime.Hour == DateTime.Now.Hour && dtJobStartTime.Minute == DateTime.Now.Minute)
+          // happens inside its configured minute. A job whose StartJobAt cannot be parsed never
+          // runs, and the other jobs are still checked.
+          if (DateTime.TryParse(backupJob.StartJobAt, out dtJobStartTime) && dtJobStartTime.Hour == checkTime.Hour && dtJobStartTime.Minute == checkTime.Minute)
           {
             // Stopping the timer here keeps it from firing while jobs run; syncJobTimer restarts
             // it against the wall clock after the loop.
@@ -257,6 +259,7 @@ namespace fensarex.Backup.Interfaces
             {
               Logging.WriteError("Backup job failed: {0}\n{1}", eX.Message, eX.StackTrace);
               backupJob.Successfull = false;
+              backupJob.TimeEnd = new TimeSpan(DateTime.Now.Ticks);
             }
 
             //switch back to original logfile
