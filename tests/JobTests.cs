@@ -64,6 +64,7 @@ namespace fensarex.Backup.Tests
             Assert.True(RunProcessJob.RunJob(new RunProcessElement { Name = "Dump", FileName = script, Arguments = "--all db1" }));
             Assert.Equal("--all db1", File.ReadAllText(Path.Combine(folder, "out.txt")).Trim());
 
+            Assert.False(RunProcessJob.RunJob(new RunProcessElement { Name = "Fail", FileName = "/bin/false" }));
             Assert.Throws<ArgumentException>(() => RunProcessJob.RunJob(new RunProcessElement { Name = "Dump" }));
             Assert.Throws<FileNotFoundException>(() => RunProcessJob.RunJob(new RunProcessElement { Name = "Dump", FileName = script + ".gone" }));
         }
@@ -87,6 +88,13 @@ namespace fensarex.Backup.Tests
             Assert.Matches(@"Shop_\d{8}_\d{4}\.bak$", file);
             Assert.Equal(Path.Combine(target, string.Format("Shop_{0:yyyyMMdd_HHmm}.bak", DateTime.Now)).Substring(0, file.Length - 8), file.Substring(0, file.Length - 8));
             Assert.Equal(new byte[] { 1, 2, 3, 4 }, File.ReadAllBytes(file));
+
+            // a log backup backs up the transaction log
+            File.WriteAllBytes(Path.Combine(instance, "Shop_log.ldf"), new byte[] { 5, 6 });
+            job.Method = DBBackupElement.BackupMethod.Log;
+            Assert.True(DBBackupJob.RunJob(job, out file));
+            Assert.EndsWith(".log", file);
+            Assert.Equal(new byte[] { 5, 6 }, File.ReadAllBytes(file));
 
             job.ConnectionString = job.ConnectionString.Replace("Catalog=Shop", "Catalog=Gone");
             Assert.False(DBBackupJob.RunJob(job, out file));
@@ -113,7 +121,7 @@ namespace fensarex.Backup.Tests
 
                 File.SetLastWriteTime(Path.Combine(remote, "old.zip"), DateTime.Now.AddDays(-60));
                 File.SetLastWriteTime(Path.Combine(remote, "old.txt"), DateTime.Now.AddDays(-60));
-                FTPJobElement job = new FTPJobElement { Name = "Ftp", FTPHost = "ftp://127.0.0.1:" + ftp.Port, RootFolder = "backups", UserName = "backup", Password = "secret" };
+                FTPJobElement job = new FTPJobElement { Name = "Ftp", FTPHost = "ftp://127.0.0.1:" + ftp.Port, RootFolder = "/backups", UserName = "backup", Password = "secret" };
                 job.AddFileCollection.Add(new FTPAddElement { Name = "up", SourceFileName = Path.Combine(local, "up.zip"), TargetFileName = "up_{Date}.zip", DeleteSourceAfterProcessing = true });
                 job.DeleteFileCollection.Add(new FTPDeleteElement { Name = "by name", TargetFileName = "byname.bak" });
                 job.DeleteFileCollection.Add(new FTPDeleteElement { Name = "old zips", OlderThanXDays = 30, SearchPattern = "*.zip" });
@@ -137,6 +145,15 @@ namespace fensarex.Backup.Tests
                 Assert.True(File.Exists(Path.Combine(remote, "new.zip")));
                 job.FTPHost = null;
                 Assert.Throws<ArgumentException>(() => FTPJob.RunJob(job));
+            }
+
+            // a Windows listing: the old file is found and deleted
+            using (LoopbackServer ftp = LoopbackServer.WindowsFtp(served))
+            {
+                FTPJobElement job = new FTPJobElement { Name = "Ftp", FTPHost = "ftp://127.0.0.1:" + ftp.Port, RootFolder = "backups", UserName = "backup", Password = "secret" };
+                job.DeleteFileCollection.Add(new FTPDeleteElement { Name = "old txt", OlderThanXDays = 30, SearchPattern = "*.txt" });
+                Assert.True(FTPJob.RunJob(job));
+                Assert.Equal(new[] { "new.zip", string.Format("up_{0:yyyyMMdd}.zip", DateTime.Now) }, Directory.GetFiles(remote).Select(Path.GetFileName).OrderBy(n => n));
             }
         }
     }

@@ -67,6 +67,31 @@ namespace fensarex.Backup.Tests
             return new LoopbackServer(string.Format("-m pyftpdlib -i 127.0.0.1 -p {0} -w -d {1} -u backup -P secret", port, root), port);
         }
 
+        /// <summary>The same FTP server, listing directories as a Windows server does: "12-14-26  05:45AM  &lt;DIR&gt;  name".</summary>
+        public static LoopbackServer WindowsFtp(string root)
+        {
+            int port = FreePort();
+            string script = Path.Combine(Path.GetTempPath(), "fensarex-windows-ftp.py");
+            File.WriteAllText(script, string.Join("\n",
+                "import os, sys, time",
+                "from pyftpdlib.authorizers import DummyAuthorizer",
+                "from pyftpdlib.filesystems import AbstractedFS",
+                "from pyftpdlib.handlers import FTPHandler",
+                "from pyftpdlib.servers import FTPServer",
+                "class WindowsListing(AbstractedFS):",
+                "    def format_list(self, basedir, listing, ignore_err=True):",
+                "        for name in listing:",
+                "            path = os.path.join(basedir, name)",
+                "            size = '<DIR>         ' if os.path.isdir(path) else '%14d' % os.stat(path).st_size",
+                "            yield ('%s       %s %s\\r\\n' % (time.strftime('%m-%d-%y  %I:%M%p', time.localtime(os.stat(path).st_mtime)), size, name)).encode()",
+                "authorizer = DummyAuthorizer()",
+                "authorizer.add_user('backup', 'secret', sys.argv[2], perm='elradfmw')",
+                "FTPHandler.authorizer = authorizer",
+                "FTPHandler.abstracted_fs = WindowsListing",
+                "FTPServer(('127.0.0.1', int(sys.argv[1])), FTPHandler).serve_forever()"));
+            return new LoopbackServer(string.Format("{0} {1} {2}", script, port, root), port);
+        }
+
         /// <summary>SMTP server (aiosmtpd) that prints each message it receives.</summary>
         public static LoopbackServer Smtp()
         {

@@ -79,7 +79,7 @@ namespace fensarex.Backup.Interfaces
                     //backup information
                     var backup = new Microsoft.SqlServer.Management.Smo.Backup()
                                      {
-                                         Action = BackupActionType.Database,
+                                         Action = job.Method == DBBackupElement.BackupMethod.Log ? BackupActionType.Log : BackupActionType.Database,
                                          Database = connectionString.Datebase
                                      };
                     // Path.Combine drops the earlier parts when the last one is rooted. With an
@@ -95,7 +95,7 @@ namespace fensarex.Backup.Interfaces
                         backup.Incremental = true;
 
                     // A log backup truncates the inactive part of the transaction log after it is
-                    // written. Action is still Database here.
+                    // written.
                     if (job.Method == DBBackupElement.BackupMethod.Log)
                         backup.LogTruncation = BackupTruncateLogType.Truncate;
 
@@ -132,14 +132,15 @@ namespace fensarex.Backup.Interfaces
 
         /// <summary>
         /// Only the exact key order Data Source, Initial Catalog, User Id, Password matches, and
-        /// the string must end with a semicolon. The groups are greedy, so a value containing
-        /// ";Initial Catalog=" would split in the wrong place. When nothing matches, a struct with
-        /// all-null fields is returned.
+        /// the string must end with a semicolon. The first three groups are greedy, so a value
+        /// containing ";Initial Catalog=" would split in the wrong place; the password ends at the
+        /// next semicolon, so settings after it stay out of it. When nothing matches, a struct
+        /// with all-null fields is returned.
         /// </summary>
         private static ConnectionString getConnectionString(String value)
         {
             var result = new ConnectionString();
-            var regex = new System.Text.RegularExpressions.Regex(@"Data Source=(?<server>.*);Initial Catalog=(?<database>.*);User Id=(?<userName>.*);Password=(?<password>.*);", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            var regex = new System.Text.RegularExpressions.Regex(@"Data Source=(?<server>.*);Initial Catalog=(?<database>.*);User Id=(?<userName>.*);Password=(?<password>.*?);", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             var matches = regex.Matches(value);
             if (matches.Count > 0)
             {

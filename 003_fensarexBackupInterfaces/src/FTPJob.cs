@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Text.RegularExpressions;
@@ -18,10 +19,10 @@ namespace fensarex.Backup.Interfaces
         /// </summary>
         private static readonly Regex unixStyle = new Regex(@"^(?<dir>[-dl])(?<ownerSec>[-r][-w][-x])(?<groupSec>[-r][-w][-x])(?<everyoneSec>[-r][-w][-x])\s+(?:\d)\s+(?<owner>\w+)\s+(?<group>\w+)\s+(?<size>\d+)\s+(?<month>\w+)\s+(?<day>\d{1,2})\s+(?<year>\d{4}\s)?((?<hour>\d{1,2}):(?<minutes>\d{1,2})\s)?(?<name>.*)$", RegexOptions.Multiline | RegexOptions.Compiled);
         /// <summary>
-        /// This matches DOS-style listings such as "01-31-24  03:15PM  &lt;DIR&gt;  name". The year
-        /// has one or two digits.
+        /// This matches DOS-style listings such as "01-31-24  03:15PM  &lt;DIR&gt;  name", in any
+        /// case. The year has one or two digits.
         /// </summary>
-        private static readonly Regex winStyle = new Regex(@"^(?<month>\d{1,2})-(?<day>\d{1,2})-(?<year>\d{1,2})\s+(?<hour>\d{1,2}):(?<minutes>\d{1,2})(?<ampm>am|pm)\s+(?<dir>[<]dir[>])?\s+(?<size>\d+)?\s+(?<name>.*)$", RegexOptions.Multiline | RegexOptions.Compiled);
+        private static readonly Regex winStyle = new Regex(@"^(?<month>\d{1,2})-(?<day>\d{1,2})-(?<year>\d{1,2})\s+(?<hour>\d{1,2}):(?<minutes>\d{1,2})(?<ampm>am|pm)\s+(?<dir>[<]dir[>])?\s+(?<size>\d+)?\s+(?<name>.*)$", RegexOptions.Multiline | RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
 
         public static Boolean RunJob(FTPJobElement job)
@@ -237,21 +238,23 @@ namespace fensarex.Backup.Interfaces
                 try
                 {
                     var match = parseFTPLine(fileLine);
-                    if (match.Groups["dir"].ToString() == "d")
+                    if (match.Groups["dir"].ToString() == "d" || match.Groups["dir"].ToString().ToUpperInvariant() == "<DIR>")
                         continue; // skip over directories
 
                     var name = match.Groups["name"].ToString();
 
                     // The parsed time is actually local time, even though the name says UTC.
                     // Entries without a year take the current year, so a December file listed in
-                    // January can look as if it is in the future. Two-digit Windows years and
-                    // month names both go through DateTime.Parse using the current culture.
-                    var writeTimeUtc = DateTime.Parse(string.Format("{0}-{1}-{2} {3}:{4}",
-                                                                    (!match.Groups["year"].Value.IsNullOrEmpty() ? match.Groups["year"].Value : DateTime.Now.Year.ToString()),
+                    // January can look as if it is in the future. Two-digit Windows years become
+                    // four-digit ones; month names and the Windows AM/PM go through DateTime.Parse
+                    // using the current culture.
+                    var writeTimeUtc = DateTime.Parse(string.Format("{0}-{1}-{2} {3}:{4} {5}",
+                                                                    (!match.Groups["year"].Value.IsNullOrEmpty() ? CultureInfo.CurrentCulture.Calendar.ToFourDigitYear(int.Parse(match.Groups["year"].Value)).ToString() : DateTime.Now.Year.ToString()),
                                                                     match.Groups["month"],
                                                                     match.Groups["day"],
                                                                     (!match.Groups["hour"].Value.IsNullOrEmpty() ? match.Groups["hour"].Value : "00"),
-                                                                    (!match.Groups["minutes"].Value.IsNullOrEmpty() ? match.Groups["minutes"].Value : "00")
+                                                                    (!match.Groups["minutes"].Value.IsNullOrEmpty() ? match.Groups["minutes"].Value : "00"),
+                                                                    match.Groups["ampm"]
                                                           ));
 
                     // With OlderThanXDays at 0, anything up to now is old enough to delete.
@@ -305,7 +308,7 @@ namespace fensarex.Backup.Interfaces
             var uri =
                 new Uri(
                     Path.Combine(
-                        host, rootFolder,
+                        host, rootFolder.TrimStart('/', '\\'),
                         fileName).Replace(@"\", "/"));
 
             if (uri.Scheme != Uri.UriSchemeFtp)

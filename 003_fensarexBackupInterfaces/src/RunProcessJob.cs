@@ -24,57 +24,65 @@ namespace fensarex.Backup.Interfaces
                                           FileName = job.FileName,
                                           Arguments = job.Arguments,
                                           CreateNoWindow = true,
+                                          UseShellExecute = false,
+                                          RedirectStandardOutput = true,
+                                          RedirectStandardError = true
                                       };
 
-                var process = new Process()
+                using (var process = new Process()
                                   {
                                       StartInfo = processInfo,
                                       EnableRaisingEvents = true
-                                  };
-
-
-                // These handlers never fire, because output is not redirected and
-                // BeginOutputReadLine is never called.
-                process.ErrorDataReceived += (s, e) =>
-                                                 {
-                                                     Logging.WriteError("while executing Process '{0}': {1}",
-                                                                        job.Name, e.Data);
-                                                 };
-                process.OutputDataReceived += (s, e) =>
-                                                  {
-                                                      Logging.WriteInformation("Process '{0}': {1}",
-                                                                               job.Name, e.Data);
-                                                  };
-                process.Exited +=
-                    (s, e) =>
-                        {
-                            // When a wait is configured, the "finished" message is logged after
-                            // the sleep instead of here.
-                            if (job.WaitSecondsToComplete <= 0)
-                                Logging.WriteInformation("Process '{0}' has finished", job.Name);
-                        };
-                
-                // Run the external command
-                process.Start();
-
-                // This polls every 10 seconds until the process exits. There is no upper limit, so
-                // a process that hangs blocks the job.
-                while (!process.HasExited)
+                                  })
                 {
-                    process.WaitForExit(10 * 1000);
-                }
-                if (job.WaitSecondsToComplete > 0)
-                {
-                    Logging.WriteInformation("Sleep timer found: wait for '{0}' seconds", job.WaitSecondsToComplete);
-                    // The extra wait runs after the process has exited, for example to give child
-                    // processes time to finish. 30 seconds becomes a sleep of 30000 ms.
-                    Thread.Sleep(job.WaitSecondsToComplete * 1000);
-                    Logging.WriteInformation("Process '{0}' has finished", job.Name);
-                }
+                    // Output and error lines are read as they come; the last call of each
+                    // handler carries null when its stream ends.
+                    process.ErrorDataReceived += (s, e) =>
+                                                     {
+                                                         if (e.Data != null)
+                                                             Logging.WriteError("while executing Process '{0}': {1}",
+                                                                                job.Name, e.Data);
+                                                     };
+                    process.OutputDataReceived += (s, e) =>
+                                                      {
+                                                          if (e.Data != null)
+                                                              Logging.WriteInformation("Process '{0}': {1}",
+                                                                                       job.Name, e.Data);
+                                                      };
+                    process.Exited +=
+                        (s, e) =>
+                            {
+                                // When a wait is configured, the "finished" message is logged after
+                                // the sleep instead of here.
+                                if (job.WaitSecondsToComplete <= 0)
+                                    Logging.WriteInformation("Process '{0}' has finished", job.Name);
+                            };
                 
-                // The exit code is never checked, so a program that ends with an error still
-                // counts as success.
-                return true;
+                    // Run the external command
+                    process.Start();
+                    process.BeginOutputReadLine();
+                    process.BeginErrorReadLine();
+
+                    // This polls every 10 seconds until the process exits. There is no upper limit, so
+                    // a process that hangs blocks the job.
+                    while (!process.HasExited)
+                    {
+                        process.WaitForExit(10 * 1000);
+                    }
+                    // Only the wait without a limit also waits until all output has been read.
+                    process.WaitForExit();
+                    if (job.WaitSecondsToComplete > 0)
+                    {
+                        Logging.WriteInformation("Sleep timer found: wait for '{0}' seconds", job.WaitSecondsToComplete);
+                        // The extra wait runs after the process has exited, for example to give child
+                        // processes time to finish. 30 seconds becomes a sleep of 30000 ms.
+                        Thread.Sleep(job.WaitSecondsToComplete * 1000);
+                        Logging.WriteInformation("Process '{0}' has finished", job.Name);
+                    }
+                
+                    // A program that ends with an exit code other than 0 has failed.
+                    return process.ExitCode == 0;
+                }
             }
             catch (Exception e)
             {

@@ -175,6 +175,7 @@ namespace fensarex.Backup.Interfaces
             catch (Exception e)
             {
                 Logging.WriteError("could not delete file '{0}': {1}\n{2}", source, e.Message, e.StackTrace);
+                Successfull = false;
             }
         }
 
@@ -208,12 +209,14 @@ namespace fensarex.Backup.Interfaces
                     catch (Exception e)
                     {
                         Logging.WriteError("could not delete file '{0}': {1}\n{2}", fileInfo.Name, e.Message, e.StackTrace);
+                        Successfull = false;
                     }
                 }
             }
             catch (Exception e)
             {
                 Logging.WriteError("could not delete folder '{0}': {1}\n{2}", folderElement.Source, e.Message, e.StackTrace);
+                Successfull = false;
             }
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for SQL Server Management Objects (SMO) and a SQL Server, which cannot run here: only the
 // members that DBBackupJob calls. It acts as a server whose instance name is a folder and whose
-// databases are the files <database>.mdf in that folder; a backup copies that file's bytes.
+// databases are the files <database>.mdf in that folder, with their transaction logs in
+// <database>_log.ldf; a database backup copies the first file's bytes, a log backup the second's.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,7 +50,8 @@ namespace Microsoft.SqlServer.Management.Smo
 
     public enum BackupActionType
     {
-        Database
+        Database,
+        Log
     }
 
     public enum BackupTruncateLogType
@@ -110,7 +112,8 @@ namespace Microsoft.SqlServer.Management.Smo
         public BackupTruncateLogType LogTruncation { get; set; }
 
         /// <summary>
-        /// Writes the bytes of the database file to each device's file.
+        /// Writes the bytes of the database file, or for a log backup of its log file, to each
+        /// device's file.
         /// </summary>
         public void SqlBackup(Server srv)
         {
@@ -119,7 +122,7 @@ namespace Microsoft.SqlServer.Management.Smo
                 throw new InvalidOperationException("The connection is not open.");
             }
 
-            string databaseFile = Path.Combine(srv.ConnectionContext.ServerInstance, Database + ".mdf");
+            string databaseFile = Path.Combine(srv.ConnectionContext.ServerInstance, Database + (Action == BackupActionType.Log ? "_log.ldf" : ".mdf"));
             if (!File.Exists(databaseFile))
             {
                 throw new InvalidOperationException(string.Format("Backup failed for Server '{0}': database '{1}' does not exist.", srv.ConnectionContext.ServerInstance, Database));
