@@ -12,17 +12,30 @@ using Xunit;
 
 namespace fensarex.Backup.Tests
 {
-    public class GuiTests
+    public class GuiTests : IDisposable
     {
-        private static MainFormController start(string folder, string xml)
-        {
-            foreach (string shared in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "fensarex.Backup.*.config"))
-            {
-                File.Copy(shared, Path.Combine(folder, Path.GetFileName(shared)), true);
-            }
+        private static readonly string bin = AppDomain.CurrentDomain.BaseDirectory;
+        private static readonly Dictionary<string, string> built;
 
-            File.WriteAllText(Path.Combine(folder, "fensarex.Backup.GUI.exe.config"), xml);
-            Environment.CurrentDirectory = folder;
+        static GuiTests()
+        {
+            built = Directory.GetFiles(bin, "fensarex.Backup.*.config").ToDictionary(f => f, File.ReadAllText);
+        }
+
+        /// <summary>
+        /// The editor reads and saves its configuration beside the executable: the built files come back after each test.
+        /// </summary>
+        public void Dispose()
+        {
+            foreach (KeyValuePair<string, string> file in built)
+            {
+                File.WriteAllText(file.Key, file.Value);
+            }
+        }
+
+        private static MainFormController start(string xml)
+        {
+            File.WriteAllText(Path.Combine(bin, "fensarex.Backup.GUI.exe.config"), xml);
             MainFormController controller = new MainFormController();
             controller.MainForm.Show();
             return controller;
@@ -86,7 +99,7 @@ namespace fensarex.Backup.Tests
         public void StartLoadsTheConfigurationIntoTheTree()
         {
             string folder = ObjectsTests.TempFolder();
-            MainFormController controller = start(folder, string.Format(ObjectsTests.OneJobOfEveryKind, folder, 21));
+            MainFormController controller = start(string.Format(ObjectsTests.OneJobOfEveryKind, folder, 21));
             TreeView tree = controller.MainForm.JobTreeView;
 
             Assert.Equal(new[] { "Nightly", "Database backups", "Shop", "Processes", "Dump", "Zip jobs", "Zip", "File", "Folder", "FTP jobs", "Ftp", "Up", "Old" }, all(tree).Select(n => n.Text));
@@ -104,7 +117,7 @@ namespace fensarex.Backup.Tests
             string folder = ObjectsTests.TempFolder();
             using (LoopbackServer ftp = LoopbackServer.Ftp(folder))
             {
-                MainFormController controller = start(folder, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fensarex.Backup.GUI.exe.config")));
+                MainFormController controller = start(File.ReadAllText(Path.Combine(bin, "fensarex.Backup.GUI.exe.config")));
                 MainForm form = controller.MainForm;
                 TreeView tree = form.JobTreeView;
                 Assert.Empty(tree.Nodes);
@@ -139,14 +152,15 @@ namespace fensarex.Backup.Tests
                 Assert.Single(withDialogs(() => form.ButtonClick(form, ButtonAction.Save)));
                 Assert.Equal(expected, all(tree).Select(n => n.Text));
                 Assert.NotSame(jobElement, tree.Nodes[0].Tag);
-                BackupJobElement saved = ((BackupConfiguration)ObjectsTests.Open(Path.Combine(folder, "fensarex.Backup.GUI.exe.config")).GetSection("backupConfiguration")).BackupJobsCollection["Nightly"];
+                BackupJobElement saved = ((BackupConfiguration)ObjectsTests.Open(Path.Combine(bin, "fensarex.Backup.GUI.exe.config")).GetSection("backupConfiguration")).BackupJobsCollection["Nightly"];
                 Assert.Equal("admin@example.com", saved.SendResultMailTo);
                 Assert.Equal(2, saved.FTPJobsCollection["New 1"].AddFileCollection.Count + saved.FTPJobsCollection["New 1"].DeleteFileCollection.Count);
                 Assert.Equal(2, saved.ZipJobsCollection["New 1"].AddFileCollection.Count + saved.ZipJobsCollection["New 1"].AddFolderCollection.Count);
 
                 contextMenu(controller, tree.Nodes[0].Nodes[1].Nodes[0], ButtonAction.Remove);
+                Assert.Equal(@"Nightly\Zip jobs", tree.SelectedNode.FullPath);
                 Assert.Empty(withDialogs(() => form.ButtonClick(form, ButtonAction.Save)));
-                Assert.DoesNotContain("runProcessJobs", File.ReadAllText(Path.Combine(folder, "fensarex.Backup.Jobs.config")).Replace("<runProcessJobs />", ""));
+                Assert.DoesNotContain("runProcessJobs", File.ReadAllText(Path.Combine(bin, "fensarex.Backup.Jobs.config")).Replace("<runProcessJobs />", ""));
                 form.Close();
             }
         }
@@ -155,16 +169,16 @@ namespace fensarex.Backup.Tests
         public void InvalidSaveFillsTheErrorGridAndARowSelectsItsNode()
         {
             string folder = ObjectsTests.TempFolder();
-            MainFormController controller = start(folder, string.Format(ObjectsTests.OneJobOfEveryKind, folder, LoopbackServer.FreePort()).Replace("admin@example.com", "broken"));
+            MainFormController controller = start(string.Format(ObjectsTests.OneJobOfEveryKind, folder, LoopbackServer.FreePort()).Replace("admin@example.com", "broken"));
             MainForm form = controller.MainForm;
-            string before = File.ReadAllText(Path.Combine(folder, "fensarex.Backup.GUI.exe.config"));
+            string before = File.ReadAllText(Path.Combine(bin, "fensarex.Backup.GUI.exe.config"));
 
             Assert.Empty(withDialogs(() => form.ButtonClick(form, ButtonAction.Save)));
             Assert.True(form.ErrorGridVisible);
             List<ValidationErrorItem> rows = form.ErrorItemsBindingSource.Cast<ValidationErrorItem>().ToList();
             Assert.Equal(new[] { "Nightly/SendResultMailTo/An address of the result mail is invalid.", "Ftp/FTPJobElement/The FTP server cannot be reached with this host, folder and login." },
                 rows.Select(r => r.Element + "/" + r.Field + "/" + r.Message));
-            Assert.Equal(before, File.ReadAllText(Path.Combine(folder, "fensarex.Backup.GUI.exe.config")));
+            Assert.Equal(before, File.ReadAllText(Path.Combine(bin, "fensarex.Backup.GUI.exe.config")));
 
             DataGridView grid = (DataGridView)form.Controls.Find("errorGrid", true).Single();
             grid.CurrentCell = grid.Rows[1].Cells[0];
@@ -180,8 +194,7 @@ namespace fensarex.Backup.Tests
         [Fact]
         public void MailSettingsReachTheSavedFile()
         {
-            string folder = ObjectsTests.TempFolder();
-            MainFormController controller = start(folder, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fensarex.Backup.GUI.exe.config")));
+            MainFormController controller = start(File.ReadAllText(Path.Combine(bin, "fensarex.Backup.GUI.exe.config")));
             MainForm form = controller.MainForm;
 
             List<Form> dialogs = withDialogs(() => form.ButtonClick(form, ButtonAction.SMTPSettings), dialog =>
@@ -198,7 +211,7 @@ namespace fensarex.Backup.Tests
             });
 
             Assert.Equal("MailSettingsForm", dialogs.Last().Name);
-            var smtp = (System.Net.Configuration.SmtpSection)ObjectsTests.Open(Path.Combine(folder, "fensarex.Backup.GUI.exe.config")).GetSection("system.net/mailSettings/smtp");
+            var smtp = (System.Net.Configuration.SmtpSection)ObjectsTests.Open(Path.Combine(bin, "fensarex.Backup.GUI.exe.config")).GetSection("system.net/mailSettings/smtp");
             Assert.Equal("backup@example.com", smtp.From);
             Assert.Equal("localhost", smtp.Network.Host);
             Assert.Equal(2525, smtp.Network.Port);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
@@ -336,6 +337,7 @@ namespace fensarex.Backup.GUI {
                         form.Close();
                     }
 
+                    form.Dispose();
                     break;
                 }
 
@@ -383,18 +385,23 @@ namespace fensarex.Backup.GUI {
             }
 
             if (sender is ContextMenuStrip) {
-                // Only context-menu actions move the selection: each add action above appends its
-                // node last under the selected node, or at the root where none is selected, so the
-                // last node there is the item just created. The menu items are dropped afterwards
-                // because the menu is rebuilt on every node click.
+                // Only context-menu add actions move the selection: each appends its node last
+                // under the selected node, or at the root where none is selected, so the last node
+                // there is the item just created. After a removal the node the tree selected stays
+                // selected. The menu items are dropped afterwards because the menu is rebuilt on
+                // every node click.
                 TreeNodeCollection addedTo = MainForm.JobTreeView.SelectedNode != null ? MainForm.JobTreeView.SelectedNode.Nodes : MainForm.JobTreeView.Nodes;
-                MainForm.JobTreeView.SelectedNode = addedTo.Count > 0 ? addedTo[addedTo.Count - 1] : MainForm.JobTreeView.SelectedNode;
+                MainForm.JobTreeView.SelectedNode = addedTo.Count > 0 && action != ButtonAction.Remove ? addedTo[addedTo.Count - 1] : MainForm.JobTreeView.SelectedNode;
                 if (MainForm.JobTreeView.SelectedNode != null) {
                     MainForm.JobTreeView.SelectedNode.Expand();
                 }
 
                 contextMenuStrip.Items.Clear();
             }
+        }
+
+        private void elementPropertyChanged(object sender, PropertyChangedEventArgs e) {
+            MainForm.JobTreeView.SelectedNode.Text = ((CustomConfigurationElement) sender).Name;
         }
 
         private void jobTreeViewMouseDown(object sender, MouseEventArgs e) {
@@ -428,9 +435,9 @@ namespace fensarex.Backup.GUI {
             MainForm.JobTreeView.Nodes.Clear();
 
             try {
-                // The file name is relative, so the configuration is looked up in the current
-                // working directory, not necessarily next to the executable.
-                ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap { ExeConfigFilename = "fensarex.Backup.GUI.exe.config" };
+                // The configuration is looked up next to the executable, whatever the working
+                // directory.
+                ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fensarex.Backup.GUI.exe.config") };
                 config = ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
                 backupConfig = config.GetSection("backupConfiguration") as BackupConfiguration;
                 // Throws when the system.net or mailSettings group is absent; the catch then
@@ -448,6 +455,7 @@ namespace fensarex.Backup.GUI {
             // When the section could not be read, the tree stays empty and the earlier selection
             // is lost, because the nodes were cleared before loading.
             if (backupConfig == null) {
+                MainForm.JobTreeView.ResumeLayout();
                 return;
             }
 
@@ -521,6 +529,8 @@ namespace fensarex.Backup.GUI {
                 form.Close();
                 loadConfig();
             }
+
+            form.Dispose();
         }
 
         private bool saveConfiguration() {
@@ -645,8 +655,9 @@ namespace fensarex.Backup.GUI {
 
             // handle custom events
             if (element != null) {
-                // refresh node text
-                element.PropertyChanged += (s, ev) => MainForm.JobTreeView.SelectedNode.Text = element.Name;
+                // refresh node text; taken off first, so an element selected again keeps one handler
+                element.PropertyChanged -= elementPropertyChanged;
+                element.PropertyChanged += elementPropertyChanged;
             }
         }
     }
