@@ -70,9 +70,10 @@ namespace fensarex.Backup.GUI {
         private static void clearLogFiles() {
             try {
                 // Only dated log files are matched (for example name_20240101_1200.log or
-                // name_2024-01-01.1.log), so the current undated logs stay in place.
+                // name_2024-01-01.1.log), so the current undated logs stay in place. A relative log
+                // folder is taken from the executable's folder, where the logs are written.
                 Regex r = new Regex("[A-Za-z_\\.]*(\\d{8}_\\d{4}|\\d{4}\\-\\d{2}\\-\\d{2}.\\d{1}).log", RegexOptions.IgnoreCase);
-                string[] files = Directory.GetFiles(Logging.LogPath, "*.log");
+                string[] files = Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Logging.LogPath), "*.log");
 
                 foreach (string file in files) {
                     FileInfo info = new FileInfo(file);
@@ -91,11 +92,11 @@ namespace fensarex.Backup.GUI {
 
         private static void openLogFile(ButtonAction action) {
             try {
-                string path = Logging.LogFilePath;
+                string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Logging.LogFilePath);
 
                 if (action == ButtonAction.OpenServiceLogFile) {
                     // The service log is taken from the log folder next to the executable; the GUI
-                    // log uses Logging.LogFilePath as given.
+                    // log uses Logging.LogFilePath, a relative one from the executable's folder.
                     path = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), Logging.LogPath, "Backup.Service.log");
                 }
 
