@@ -63,13 +63,13 @@ namespace fensarex.Backup.Interfaces
                                    LoginSecure = false,
                                    Login = connectionString.UserName,
                                    Password = connectionString.Password,
-                                   DatabaseName = connectionString.Datebase,
+                                   DatabaseName = connectionString.Database,
                                    StatementTimeout = job.StatementTimeout
                                };
 
                 #endregion
 
-                Logging.WriteError("Creating backup of database {0}", connectionString.Datebase);
+                Logging.WriteError("Creating backup of database {0}", connectionString.Database);
                 var server = new Server(conn);
                 try
                 {
@@ -80,12 +80,12 @@ namespace fensarex.Backup.Interfaces
                     var backup = new Microsoft.SqlServer.Management.Smo.Backup()
                                      {
                                          Action = job.Method == DBBackupElement.BackupMethod.Log ? BackupActionType.Log : BackupActionType.Database,
-                                         Database = connectionString.Datebase
+                                         Database = connectionString.Database
                                      };
                     // Path.Combine drops the earlier parts when the last one is rooted. With an
                     // absolute TargetDirectory, the file path wins, for example
                     // "D:\bak\Shop_20240101_0300.bak".
-                    var path = Path.Combine(server.BackupDirectory, connectionString.Datebase, backupLocationAndFileName);
+                    var path = Path.Combine(server.BackupDirectory, connectionString.Database, backupLocationAndFileName);
 
                     backup.Devices.Add(new BackupDeviceItem(path, DeviceType.File));
                     backup.MediaDescription = String.Format("{0} Database {1}-Backup", job.DatabaseName, job.Method);
@@ -145,7 +145,7 @@ namespace fensarex.Backup.Interfaces
             if (matches.Count > 0)
             {
                 result.InstanceName = matches[0].Groups["server"].Value;
-                result.Datebase = matches[0].Groups["database"].Value;
+                result.Database = matches[0].Groups["database"].Value;
                 result.UserName = matches[0].Groups["userName"].Value;
                 result.Password = matches[0].Groups["password"].Value;
             }
@@ -155,7 +155,7 @@ namespace fensarex.Backup.Interfaces
         private struct ConnectionString
         {
             public string InstanceName { get; set; }
-            public string Datebase { get; set; }
+            public string Database { get; set; }
             public string UserName { get; set; }
             public string Password { get; set; }
         }

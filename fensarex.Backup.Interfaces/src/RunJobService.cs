@@ -205,7 +205,7 @@ namespace fensarex.Backup.Interfaces
         return;
 
       Logging.WriteInformation("Checking for jobs");
-      string dateTimeNow;
+      string baseDirectory;
       DateTime dtJobStartTime;
       // Every job is compared with the time of this check, so jobs that share a start minute all
       // run even when an earlier one ends after that minute.
@@ -233,10 +233,10 @@ namespace fensarex.Backup.Interfaces
               {
                 // The per-job log sits under the executable's folder; the command line does not
                 // name it under mono-service.
-                dateTimeNow = AppDomain.CurrentDomain.BaseDirectory;
+                baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
                 // The file name holds job name, date and start time without colons, for example
                 // BackupJob_Nightly_20240101_0230.log for StartJobAt "02:30".
-                backupJob.LogFilePath = Path.Combine(dateTimeNow, Logging.LogPath, string.Format("BackupJob_{0}_{1}_{2}.log", backupJob.Name, DateTime.Now.ToString("yyyyMMdd"), backupJob.StartJobAt.Replace(":", string.Empty)));
+                backupJob.LogFilePath = Path.Combine(baseDirectory, Logging.LogPath, string.Format("BackupJob_{0}_{1}_{2}.log", backupJob.Name, DateTime.Now.ToString("yyyyMMdd"), backupJob.StartJobAt.Replace(":", string.Empty)));
                 Logging.WriteInformation("Switching logfile to '{0}'", backupJob.LogFilePath);
                 Logging.LogFilePath = backupJob.LogFilePath;
               }
