@@ -35,12 +35,12 @@ namespace fensarex.Backup.Interfaces
 
             try
             {
-                var addFileSuccessful = true;
+                var successful = true;
 
                 #region add files
 
                 // Upload failures and delete failures both end up in the same returned flag.
-                foreach (FTPAddElement fileToAdd in (ConfigurationElementCollection)job.AddFileCollection)
+                foreach (FTPAddElement fileToAdd in job.AddFileCollection)
                 {
                     try
                     {
@@ -49,7 +49,7 @@ namespace fensarex.Backup.Interfaces
                     catch (Exception e)
                     {
                         Logging.WriteError("while adding file in ftp job '{0}': {1}\n{2}", job.Name, e.Message, e.StackTrace);
-                        addFileSuccessful = false;
+                        successful = false;
                     }
                 }
 
@@ -57,7 +57,7 @@ namespace fensarex.Backup.Interfaces
 
                 #region delete files
 
-                foreach (FTPDeleteElement fileToDelete in (ConfigurationElementCollection)job.DeleteFileCollection)
+                foreach (FTPDeleteElement fileToDelete in job.DeleteFileCollection)
                 {
                     try
                     {
@@ -80,13 +80,13 @@ namespace fensarex.Backup.Interfaces
                     catch (Exception e)
                     {
                         Logging.WriteError("while deleting file in ftp job '{0}': {1}\n{2}", job.Name, e.Message, e.StackTrace);
-                        addFileSuccessful = false;
+                        successful = false;
                     }
                 }
 
                 #endregion
 
-                return addFileSuccessful;
+                return successful;
             }
             catch (Exception e)
             {
@@ -137,16 +137,16 @@ namespace fensarex.Backup.Interfaces
                     Logging.WriteVerbose("Uploading file '{0}' ({1})", sourceFile, f.Length.ToAutoSize());
 
                     // Copy the contents of the file to the request stream.
-                    var currentFile = 0;
+                    var bytesRead = 0;
                     var buffer = new Byte[1024];
                     do
                     {
                         // Read returns 0 at end of file, and that zero-length write ends the loop.
-                        currentFile = f.Read(buffer, 0, 1024);
+                        bytesRead = f.Read(buffer, 0, buffer.Length);
 
-                        s.Write(buffer, 0, currentFile);
+                        s.Write(buffer, 0, bytesRead);
 
-                    } while (currentFile != 0);
+                    } while (bytesRead != 0);
                 }
 
                 // The request stream must be closed before GetResponse, or the upload is not
@@ -243,12 +243,12 @@ namespace fensarex.Backup.Interfaces
 
                     var name = match.Groups["name"].ToString();
 
-                    // The parsed time is actually local time, even though the name says UTC.
+                    // The parsed time is taken as local time.
                     // Entries without a year take the current year, so a December file listed in
                     // January can look as if it is in the future. Two-digit Windows years become
                     // four-digit ones; month names and the Windows AM/PM go through DateTime.Parse
                     // using the current culture.
-                    var writeTimeUtc = DateTime.Parse(string.Format("{0}-{1}-{2} {3}:{4} {5}",
+                    var writeTime = DateTime.Parse(string.Format("{0}-{1}-{2} {3}:{4} {5}",
                                                                     (!match.Groups["year"].Value.IsNullOrEmpty() ? CultureInfo.CurrentCulture.Calendar.ToFourDigitYear(int.Parse(match.Groups["year"].Value)).ToString() : DateTime.Now.Year.ToString()),
                                                                     match.Groups["month"],
                                                                     match.Groups["day"],
@@ -258,7 +258,7 @@ namespace fensarex.Backup.Interfaces
                                                           ));
 
                     // With OlderThanXDays at 0, anything up to now is old enough to delete.
-                    if (writeTimeUtc <= DateTime.Now.AddDays(fileToDelete.OlderThanXDays * -1))
+                    if (writeTime <= DateTime.Now.AddDays(fileToDelete.OlderThanXDays * -1))
                     {
                         // check the search patterns
                         var matches = false;
