@@ -222,7 +222,7 @@ namespace fensarex.Backup.Tests
         public void UnhandledErrorIsLoggedAndShown()
         {
             var handler = typeof(MainFormController).Assembly.GetType("fensarex.Backup.GUI.Program")
-                .GetMethod("handleExecption", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+                .GetMethod("handleException", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 
             Assert.Single(withDialogs(() => handler.Invoke(null, new object[] { new InvalidOperationException("boom {0}") })));
             Assert.Contains("[Critical] CRITICAL: boom {0}", HelperTests.Read(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log", "tests.log")));

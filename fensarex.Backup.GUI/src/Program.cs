@@ -32,19 +32,19 @@ namespace fensarex.Backup.GUI
 
         private static void applicationThreadException(object sender, System.Threading.ThreadExceptionEventArgs e)
         {
-            handleExecption(e.Exception);
+            handleException(e.Exception);
         }
 
         private static void currentDomainUnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            handleExecption((Exception)e.ExceptionObject);
+            handleException((Exception)e.ExceptionObject);
         }
 
         /// <summary>
         /// Logs the full message chain and stack trace as critical, then shows only the top-level
         /// message to the user.
         /// </summary>
-        private static void handleExecption(Exception ex)
+        private static void handleException(Exception ex)
         {
             System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace(ex, true);
             string lineNumberInfo = string.Empty;

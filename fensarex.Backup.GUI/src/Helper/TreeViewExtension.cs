@@ -37,14 +37,14 @@ namespace fensarex.Backup.GUI.Helper
 			// add item that fits it, and sections never get a remove item.
 			if (source.Node.Tag is System.Configuration.ConfigurationElementCollection)
 			{
-				var elementCollection = source.Node.Tag as DBBackupSection;
-				if (elementCollection != null)
+				var dbBackupSection = source.Node.Tag as DBBackupSection;
+				if (dbBackupSection != null)
 				{
 					contextMenu.Items.Add(createContextMenuItem(Resources.ContextMenuItemAddDatabaseBackup, ButtonAction.AddDatabaseBackup));
 				}
 
-				var section = source.Node.Tag as RunProcessSection;
-				if (section != null)
+				var runProcessSection = source.Node.Tag as RunProcessSection;
+				if (runProcessSection != null)
 				{
 					contextMenu.Items.Add(createContextMenuItem(Resources.ContextMenuItemAddProcess, ButtonAction.AddProcess));
 				}
