@@ -462,22 +462,22 @@ namespace fensarex.Backup.GUI {
 
             // Sub-sections get a node only when they hold at least one entry, so an empty section
             // added through the menu does not show up again after a reload.
-            foreach (BackupJobElement element in backupConfig.BackupJobsCollection.Cast<BackupJobElement>()) {
+            foreach (BackupJobElement element in backupConfig.BackupJobsCollection) {
                 TreeNode parent = element.Name.CreateTreeNode(element.Enabled ? "job_enabled" : "job_disabled", element);
 
-                if (((CustomConfigurationElementCollection) element.DBBackupJobsCollection).Count > 0) {
+                if (element.DBBackupJobsCollection.Count > 0) {
                     parent.Nodes.Add(element.LoadDBBackupJobs());
                 }
 
-                if (((CustomConfigurationElementCollection) element.RunProcessJobsCollection).Count > 0) {
+                if (element.RunProcessJobsCollection.Count > 0) {
                     parent.Nodes.Add(element.LoadRunProcessJobs());
                 }
 
-                if (((CustomConfigurationElementCollection) element.ZipJobsCollection).Count > 0) {
+                if (element.ZipJobsCollection.Count > 0) {
                     parent.Nodes.Add(element.LoadZipJobs());
                 }
 
-                if (((CustomConfigurationElementCollection) element.FTPJobsCollection).Count > 0) {
+                if (element.FTPJobsCollection.Count > 0) {
                     parent.Nodes.Add(element.LoadFTPJobs());
                 }
 
