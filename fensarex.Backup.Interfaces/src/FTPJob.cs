@@ -249,13 +249,13 @@ namespace fensarex.Backup.Interfaces
                     // four-digit ones; month names and the Windows AM/PM go through DateTime.Parse
                     // using the current culture.
                     var writeTime = DateTime.Parse(string.Format("{0}-{1}-{2} {3}:{4} {5}",
-                                                                    (!match.Groups["year"].Value.IsNullOrEmpty() ? CultureInfo.CurrentCulture.Calendar.ToFourDigitYear(int.Parse(match.Groups["year"].Value)).ToString() : DateTime.Now.Year.ToString()),
-                                                                    match.Groups["month"],
-                                                                    match.Groups["day"],
-                                                                    (!match.Groups["hour"].Value.IsNullOrEmpty() ? match.Groups["hour"].Value : "00"),
-                                                                    (!match.Groups["minutes"].Value.IsNullOrEmpty() ? match.Groups["minutes"].Value : "00"),
-                                                                    match.Groups["ampm"]
-                                                          ));
+                                                                 (!match.Groups["year"].Value.IsNullOrEmpty() ? CultureInfo.CurrentCulture.Calendar.ToFourDigitYear(int.Parse(match.Groups["year"].Value)).ToString() : DateTime.Now.Year.ToString()),
+                                                                 match.Groups["month"],
+                                                                 match.Groups["day"],
+                                                                 (!match.Groups["hour"].Value.IsNullOrEmpty() ? match.Groups["hour"].Value : "00"),
+                                                                 (!match.Groups["minutes"].Value.IsNullOrEmpty() ? match.Groups["minutes"].Value : "00"),
+                                                                 match.Groups["ampm"]
+                                                       ));
 
                     // With OlderThanXDays at 0, anything up to now is old enough to delete.
                     if (writeTime <= DateTime.Now.AddDays(fileToDelete.OlderThanXDays * -1))
