@@ -30,12 +30,14 @@ namespace fensarex.Backup.Tests
             Assert.Equal("log/tests.log", Logging.LogFilePath);
             Assert.Equal("log", Logging.LogPath);
 
-            Logging.WriteWarning("disk {0} is {1}", "D", "full");
-            Logging.WriteError("plain {braces}");
+            string run = Guid.NewGuid().ToString("N");
+            Logging.WriteWarning("disk {0} is {1}", "D", run);
+            Logging.WriteError("plain {braces} " + run);
 
-            string log = Read(configuredLog);
-            Assert.Matches(@"\d{4}-\d\d-\d\d \d\d:\d\d:\d\d \[Warning\] WARNING: disk D is full", log);
-            Assert.Contains("[Error] ERROR: plain {braces}", log);
+            // the log may roll between the two writes
+            string log = string.Concat(Directory.GetFiles(Path.GetDirectoryName(configuredLog), "tests*.log").Select(Read));
+            Assert.Matches(@"\d{4}-\d\d-\d\d \d\d:\d\d:\d\d \[Warning\] WARNING: disk D is " + run, log);
+            Assert.Contains("[Error] ERROR: plain {braces} " + run, log);
         }
 
         [Fact]
