@@ -61,7 +61,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Logging.TraceListeners
             LogEntry entry = data as LogEntry;
             string text = entry != null ? formatter.Format(entry) : Convert.ToString(data);
 
-            rollIfDue(text.Length);
+            rollIfDue(text.Length + Environment.NewLine.Length);
             if (!string.IsNullOrEmpty(header))
             {
                 WriteLine(header);
